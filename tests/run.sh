@@ -11,4 +11,14 @@ refusal id 'echo 3.12.0-w4.7/../x >$d/active.txt' 'Nieprawidłowy identyfikator 
 refusal data 'echo data >$d/data-root.txt' 'Nieprawidłowy magazyn danych.'
 refusal port 'port=80' 'Nieprawidłowy port.'
 
+fresh; touch "$d/a b.txt"
+r=$(mono "$d/Launcher.exe" "$d/a b.txt" 'https://example.com/x y' --installed-check | tr '\n' '|'; echo "${PIPESTATUS[0]}")
+check open "$r" "$d/releases/3.12.0-w4.7|$d/a b.txt|https://example.com/x%20y|--installed-check|/tmp/operations/data|/tmp/operations/desktop-v2|0"
+
+for a in https://user:pw@example.com/ /nie/ma/pliku; do
+ fresh; mono "$d/Launcher.exe" "$a" >"$d/log" & m=$!
+ timeout 20 xdotool search --sync --onlyvisible --name 'Brinetec Operations' windowfocus --sync key Return
+ timeout 20 tail --pid=$m -f /dev/null || kill $m; wait $m; r=$?; check "box $a" "$(cat "$d/log")|$r" "|1"
+done
+
 echo "$pass passed, $fail failed"; [ $fail = 0 ]
