@@ -21,4 +21,9 @@ for a in https://user:pw@example.com/ /nie/ma/pliku; do
  timeout 20 tail --pid=$m -f /dev/null || kill $m; wait $m; r=$?; check "box $a" "$(cat "$d/log")|$r" "|1"
 done
 
+fresh; r=$(printf 'a\nb\n' | BRINETEC_OPERATIONS_PANEL_PORT=5000 mono "$d/LauncherBridge.exe" 2>"$d/err"; echo "|$?")
+check bridge "$r|$(cat "$d/err")" "a
+b
+|3|port 5000"
+
 echo "$pass passed, $fail failed"; [ $fail = 0 ]
